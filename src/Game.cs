@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.IO;
 using System.Media;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
+using DrPac;
 using std;
 
 public partial class Game : IDisposable
@@ -23,11 +26,11 @@ public partial class Game : IDisposable
     /// <summary>
     /// A grid of 13 rows by 19 columns, indexed as col + 19 * row, so cell (9, 7) is index 142.
     /// </summary>
-    private unsafe GridNode* nodes;
+    private unsafe List<CNode> nodes;
 
-    private unsafe MonsterList* monsters;
+    private unsafe List<CMonster> monsters;
 
-    private unsafe CPac* pac;
+    private unsafe CPac pac;
 
     private bool updateThreadRunning;
 
@@ -116,19 +119,78 @@ public partial class Game : IDisposable
 
     private bool debugmode;
 
+    public Game()
+    {
+        nodes = new List<CNode>();
+        int i = 0;
+        while (i < Module1.MAP_W * Module1.MAP_H)
+        {
+            nodes.Add(new CNode());
+            i++;
+        }
+        monsters = new List<CMonster>();
+        int[] colors = { Module1.COL_RED, Module1.COL_PINK, Module1.COL_CYAN, Module1.COL_ORANGE };
+        i = 0;
+        while (i < colors.Length)
+        {
+            CMonster monster = new CMonster();
+            monster.setColor(colors[i]);
+            monsters.Add(monster);
+            i++;
+        }
+        maxmonster = monsters.Count;
+        pac = new CPac();
+        deffont = new Font(FontFamily.GenericMonospace, 11f, FontStyle.Bold);
+        levelrect = new Rectangle(8, 2, 100, 16);
+        scorerect = new Rectangle(150, 2, 140, 16);
+        hiscorerect = new Rectangle(320, 2, 200, 16);
+        // Room for three lives icons, drawn leftward from x 590.
+        livesrect = new Rectangle(558, 2, 48, 16);
+        cenpos = new Point(304, 304);
+        cenrect = new Rectangle(cenpos.X - 90, cenpos.Y - 10, 180, 20);
+        debugrect = new Rectangle(8, 398, 160, 16);
+        level = 1;
+        demo = true;
+        mode = 1;
+        eatSound1 = loadSound("eat1.wav", out eatSound1Ok);
+        eatSound2 = loadSound("eat2.wav", out eatSound2Ok);
+        eatvulSound = loadSound("eatvul.wav", out eatvulSoundOk);
+        eatghostSound = loadSound("eatghost.wav", out eatghostSoundOk);
+        dieSound = loadSound("die.wav", out dieSoundOk);
+    }
+
+    /// <summary>
+    /// Sounds lie in the sounds folder beside the program. ok stays false when the file does not
+    /// load, and that sound is then never played.
+    /// </summary>
+    private static SoundPlayer loadSound(string name, out bool ok)
+    {
+        SoundPlayer player = new SoundPlayer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sounds", name));
+        ok = false;
+        try
+        {
+            player.Load();
+            ok = true;
+        }
+        catch (Exception)
+        {
+        }
+        return player;
+    }
+
     private unsafe void destroy()
     {
-        // pac is deleted without a null test, unlike monsters and nodes below.
-        Module1.delete(pac);
-        MonsterList* monsterList = monsters;
+        // pac is dropped without a null test, unlike monsters and nodes below.
+        pac = null;
+        List<CMonster> monsterList = monsters;
         if (monsterList != null)
         {
-            Module1.bli(monsterList, 1u);
+            monsters = null;
         }
-        GridNode* gridNodes = nodes;
+        List<CNode> gridNodes = nodes;
         if (gridNodes != null)
         {
-            Module1.blj(gridNodes, 1u);
+            nodes = null;
         }
     }
 
@@ -160,16 +222,16 @@ public partial class Game : IDisposable
             {
                 case Keys.Left:
                     // Offsets are (dx, dy) with y growing downward, so Up is (0, -1).
-                    Module1.bgy(pac, -1, 0);
+                    pac.setNewDirection(-1, 0);
                     break;
                 case Keys.Right:
-                    Module1.bgy(pac, 1, 0);
+                    pac.setNewDirection(1, 0);
                     break;
                 case Keys.Up:
-                    Module1.bgy(pac, 0, -1);
+                    pac.setNewDirection(0, -1);
                     break;
                 case Keys.Down:
-                    Module1.bgy(pac, 0, 1);
+                    pac.setNewDirection(0, 1);
                     break;
             }
         }
@@ -195,11 +257,11 @@ public partial class Game : IDisposable
         int i = 0;
         // A chaser is counted only when both ayw and ayy are false. ayx then decides which of the
         // two counts it joins.
-        while (i < (int)Module1.blp(monsters))
+        while (i < monsters.Count)
         {
-            if (!Module1.ayw(Module1.blq(monsters, (uint)i)) && !Module1.ayy(Module1.blq(monsters, (uint)i)))
+            if (!monsters[i].isInHouse() && !monsters[i].isGhost())
             {
-                if (!Module1.ayx(Module1.blq(monsters, (uint)i)))
+                if (!monsters[i].isVulnerable())
                 {
                     normalCount = normalCount + 1;
                 }
@@ -218,6 +280,45 @@ public partial class Game : IDisposable
     }
 
     /// <summary>
+    /// Sets the weight of one cell by the rules of buildWeight, on wrapped coordinates.
+    /// </summary>
+    public void calcWeight(int x, int y, int normalCount, int vulnerableCount)
+    {
+        Module1.validatePos(ref x, ref y);
+        CNode node = nodes[x + 19 * y];
+        float weight = -10f;
+        if (!node.isBlocked())
+        {
+            weight = (node.hasDot() ? 2 : 0) + (node.hasPower() ? 10 : 0);
+            weight = weight - (Module1.checkNode(x, y + 1, nodes) ? 0f : 0.5f) - (Module1.checkNode(x, y - 1, nodes) ? 0f : 0.5f);
+            weight = weight - (Module1.checkNode(x + 1, y, nodes) ? 0f : 0.5f) - (Module1.checkNode(x - 1, y, nodes) ? 0f : 0.5f);
+            int i = 0;
+            while (i < monsters.Count)
+            {
+                CMonster monster = monsters[i];
+                if (!monster.isInHouse() && !monster.isGhost())
+                {
+                    float distance = (float)(Math.Sqrt((float)((double)Module1.getMinDist(x, y, monster.getX(), monster.getY()) / 5.0)) * 5.0);
+                    if (monster.isVulnerable())
+                    {
+                        weight = (float)((double)weight - (double)distance / (double)(float)vulnerableCount);
+                    }
+                    else
+                    {
+                        weight = (float)((double)weight + (double)distance / (double)(float)normalCount * 2.0);
+                    }
+                }
+                i++;
+            }
+        }
+        if (x == 9 && y == 6)
+        {
+            weight = weight - 2f;
+        }
+        node.setWeight(weight);
+    }
+
+    /// <summary>
     /// Scores every cell from its own flags, open neighbours and the distance to each counted
     /// chaser.
     /// </summary>
@@ -226,11 +327,11 @@ public partial class Game : IDisposable
         int normalCount = 0;
         int vulnerableCount = 0;
         int i = 0;
-        while (i < (int)Module1.blp(monsters))
+        while (i < monsters.Count)
         {
-            if (!Module1.ayw(Module1.blq(monsters, (uint)i)) && !Module1.ayy(Module1.blq(monsters, (uint)i)))
+            if (!monsters[i].isInHouse() && !monsters[i].isGhost())
             {
-                if (!Module1.ayx(Module1.blq(monsters, (uint)i)))
+                if (!monsters[i].isVulnerable())
                 {
                     normalCount = normalCount + 1;
                 }
@@ -249,14 +350,14 @@ public partial class Game : IDisposable
             {
                 float weight;
                 // Cells where bfe is true get a flat -10 and skip the neighbour and chaser terms.
-                if (Module1.bfe(Module1.bhf(nodes, (uint)(col + 19 * row))))
+                if (nodes[col + 19 * row].isBlocked())
                 {
                     weight = -10f;
                 }
                 else
                 {
                     // Base score is 2 if bff plus 10 if bfg, so 0, 2, 10 or 12.
-                    weight = (Module1.bff(Module1.bhf(nodes, (uint)(col + 19 * row))) ? 1 : 0) * 2 + (Module1.bfg(Module1.bhf(nodes, (uint)(col + 19 * row))) ? 1 : 0) * 10;
+                    weight = (nodes[col + 19 * row].hasDot() ? 1 : 0) * 2 + (nodes[col + 19 * row].hasPower() ? 1 : 0) * 10;
                     // Each neighbour failing checkNode costs 0.5, so at most 2 for all four.
                     if (!Module1.checkNode(col, row + 1, nodes))
                     {
@@ -275,17 +376,17 @@ public partial class Game : IDisposable
                         weight = (float)((double)weight - 0.5);
                     }
                     i = 0;
-                    while (i < (int)Module1.blp(monsters))
+                    while (i < monsters.Count)
                     {
-                        if (!Module1.ayw(Module1.blq(monsters, (uint)i)) && !Module1.ayy(Module1.blq(monsters, (uint)i)))
+                        if (!monsters[i].isInHouse() && !monsters[i].isGhost())
                         {
                             // Distance is compressed as sqrt(d / 5) * 5: d = 20 gives 10 and d =
                             // 80 gives 20, so far chasers add less than linearly.
-                            float distance = (float)(Module1.sqrtf((float)((double)Module1.getMinDist(col, row, Module1.aus((CEnt*)Module1.blq(monsters, (uint)i)), Module1.aut((CEnt*)Module1.blq(monsters, (uint)i))) / 5.0)) * 5.0);
+                            float distance = (float)(Math.Sqrt((float)((double)Module1.getMinDist(col, row, monsters[i].getX(), monsters[i].getY()) / 5.0)) * 5.0);
                             // Neither divisor can be zero here, because this chaser passed the
                             // same tests that counted it. Normal chasers raise the score and
                             // vulnerable ones lower it: distance 10 with 2 normal chasers adds 10.
-                            if (!Module1.ayx(Module1.blq(monsters, (uint)i)))
+                            if (!monsters[i].isVulnerable())
                             {
                                 weight = (float)((double)weight + (double)distance / (double)(float)normalCount * 2.0);
                             }
@@ -303,7 +404,7 @@ public partial class Game : IDisposable
                 {
                     weight = (float)((double)weight - 2.0);
                 }
-                Module1.bfi(Module1.bhf(nodes, (uint)(col + 19 * row)), weight);
+                nodes[col + 19 * row].setWeight(weight);
                 col = col + 1;
             }
             row = row + 1;
@@ -326,11 +427,11 @@ public partial class Game : IDisposable
             {
                 // Every cell is reset and given its coordinates. Every cell with an odd column and
                 // an odd row gets bex.
-                Module1.beu(Module1.bhf(nodes, (uint)(col + 19 * row)));
-                Module1.bev(Module1.bhf(nodes, (uint)(col + 19 * row)), col, row);
+                nodes[col + 19 * row].reset();
+                nodes[col + 19 * row].init(col, row);
                 if (col % 2 == 1 && row % 2 == 1)
                 {
-                    Module1.bex(Module1.bhf(nodes, (uint)(col + 19 * row)));
+                    nodes[col + 19 * row].setPath();
                 }
                 col++;
             }
@@ -338,35 +439,35 @@ public partial class Game : IDisposable
         }
         // Fixed block around the centre: 104 is (9, 5), 121..125 are (7..11, 6), 141..143 are
         // (8..10, 7), 159..163 are (7..11, 8) and 180 is (9, 9). Cell 142 gets only bfa.
-        Module1.bfa(Module1.bhf(nodes, 142u));
-        Module1.bex(Module1.bhf(nodes, 104u));
-        Module1.bfa(Module1.bhf(nodes, 104u));
-        Module1.bex(Module1.bhf(nodes, 123u));
-        Module1.bfa(Module1.bhf(nodes, 123u));
-        Module1.bex(Module1.bhf(nodes, 124u));
-        Module1.bfa(Module1.bhf(nodes, 124u));
-        Module1.bex(Module1.bhf(nodes, 122u));
-        Module1.bfa(Module1.bhf(nodes, 122u));
-        Module1.bex(Module1.bhf(nodes, 125u));
-        Module1.bfa(Module1.bhf(nodes, 125u));
-        Module1.bex(Module1.bhf(nodes, 121u));
-        Module1.bfa(Module1.bhf(nodes, 121u));
-        Module1.bex(Module1.bhf(nodes, 143u));
-        Module1.bfa(Module1.bhf(nodes, 143u));
-        Module1.bex(Module1.bhf(nodes, 141u));
-        Module1.bfa(Module1.bhf(nodes, 141u));
-        Module1.bex(Module1.bhf(nodes, 161u));
-        Module1.bfa(Module1.bhf(nodes, 161u));
-        Module1.bex(Module1.bhf(nodes, 162u));
-        Module1.bfa(Module1.bhf(nodes, 162u));
-        Module1.bex(Module1.bhf(nodes, 160u));
-        Module1.bfa(Module1.bhf(nodes, 160u));
-        Module1.bex(Module1.bhf(nodes, 163u));
-        Module1.bfa(Module1.bhf(nodes, 163u));
-        Module1.bex(Module1.bhf(nodes, 159u));
-        Module1.bfa(Module1.bhf(nodes, 159u));
-        Module1.bex(Module1.bhf(nodes, 180u));
-        Module1.bfa(Module1.bhf(nodes, 180u));
+        nodes[142].clearPill();
+        nodes[104].setPath();
+        nodes[104].clearPill();
+        nodes[123].setPath();
+        nodes[123].clearPill();
+        nodes[124].setPath();
+        nodes[124].clearPill();
+        nodes[122].setPath();
+        nodes[122].clearPill();
+        nodes[125].setPath();
+        nodes[125].clearPill();
+        nodes[121].setPath();
+        nodes[121].clearPill();
+        nodes[143].setPath();
+        nodes[143].clearPill();
+        nodes[141].setPath();
+        nodes[141].clearPill();
+        nodes[161].setPath();
+        nodes[161].clearPill();
+        nodes[162].setPath();
+        nodes[162].clearPill();
+        nodes[160].setPath();
+        nodes[160].clearPill();
+        nodes[163].setPath();
+        nodes[163].clearPill();
+        nodes[159].setPath();
+        nodes[159].clearPill();
+        nodes[180].setPath();
+        nodes[180].clearPill();
         // Level 1 asks for 68 true results, and level 35 or above asks for none. Only calls that
         // return true are counted.
         int target = 70 - level * 2;
@@ -377,7 +478,7 @@ public partial class Game : IDisposable
             // a column.
             col = (int)(random.NextDouble() * 18.0 / 2.0) * 2 + 1;
             row = (int)(random.NextDouble() * 10.0 / 2.0) * 2 + 2;
-            if (Module1.checkPos(col, row) && Module1.bex(Module1.bhf(nodes, (uint)(col + 19 * row))))
+            if (Module1.checkPos(col, row) && nodes[col + 19 * row].setPath())
             {
                 count++;
             }
@@ -385,14 +486,14 @@ public partial class Game : IDisposable
             // a row.
             col = (int)(random.NextDouble() * 16.0 / 2.0) * 2 + 2;
             row = (int)(random.NextDouble() * 12.0 / 2.0) * 2 + 1;
-            if (Module1.checkPos(col, row) && Module1.bex(Module1.bhf(nodes, (uint)(col + 19 * row))))
+            if (Module1.checkPos(col, row) && nodes[col + 19 * row].setPath())
             {
                 count++;
             }
         }
         // Cells (11, 7) and (7, 7) get bew after the random pass.
-        Module1.bew(Module1.bhf(nodes, 144u));
-        Module1.bew(Module1.bhf(nodes, 140u));
+        nodes[144].setWall();
+        nodes[140].setWall();
         // Number of edge pairs: level 1 gives 4, and level 8 or above gives 1.
         target = (10 - level) / 2;
         if (target < 1)
@@ -405,9 +506,9 @@ public partial class Game : IDisposable
             col = (int)(random.NextDouble() * 18.0 / 2.0) * 2 + 1;
             // A true result on top-row cell col repeats the call on the same column of row 12,
             // since 228 = 19 * 12.
-            if (Module1.checkPos(col, row) && Module1.bex(Module1.bhf(nodes, (uint)col)))
+            if (Module1.checkPos(col, row) && nodes[col].setPath())
             {
-                Module1.bex(Module1.bhf(nodes, (uint)(col + 228)));
+                nodes[col + 228].setPath();
                 count++;
             }
         }
@@ -416,9 +517,9 @@ public partial class Game : IDisposable
         {
             row = (int)(random.NextDouble() * 12.0 / 2.0) * 2 + 1;
             // The same pairing applies to column 0 (index row * 19) and column 18 of the same row.
-            if (Module1.checkPos(col, row) && Module1.bex(Module1.bhf(nodes, (uint)(row * 19))))
+            if (Module1.checkPos(col, row) && nodes[row * 19].setPath())
             {
-                Module1.bex(Module1.bhf(nodes, (uint)(row * 19 + 18)));
+                nodes[row * 19 + 18].setPath();
                 count++;
             }
         }
@@ -431,15 +532,15 @@ public partial class Game : IDisposable
             col = 0;
             while (col < 19)
             {
-                if (!Module1.bfe(Module1.bhf(nodes, (uint)(col + 19 * row))) && !Module1.bfl(Module1.bhf(nodes, (uint)(col + 19 * row))))
+                if (!nodes[col + 19 * row].isBlocked() && !nodes[col + 19 * row].isExplored())
                 {
-                    Module1.bew(Module1.bhf(nodes, (uint)(col + 19 * row)));
+                    nodes[col + 19 * row].setWall();
                 }
                 col++;
             }
             row++;
         }
-        Module1.bey(Module1.bhf(nodes, 142u));
+        nodes[142].setHouse();
         count = 0;
         while (count < 4)
         {
@@ -448,11 +549,11 @@ public partial class Game : IDisposable
             // a cell at least 6 from (9, 6) in column or row.
             col = (int)(random.NextDouble() * 19.0 / 2.0) * 2 + 1;
             row = (int)(random.NextDouble() * 13.0 / 2.0) * 2 + 1;
-            if (Module1.checkPos(col, row) && !Module1.bfe(Module1.bhf(nodes, (uint)(col + 19 * row))))
+            if (Module1.checkPos(col, row) && !nodes[col + 19 * row].isBlocked())
             {
-                if (Module1.abs(col - 9) > 5 || Module1.abs(row - 6) > 5)
+                if (Math.Abs(col - 9) > 5 || Math.Abs(row - 6) > 5)
                 {
-                    if (Module1.bez(Module1.bhf(nodes, (uint)(col + 19 * row)), 2))
+                    if (nodes[col + 19 * row].setPill(2))
                     {
                         count++;
                     }
@@ -467,7 +568,7 @@ public partial class Game : IDisposable
             col = 0;
             while (col < 19)
             {
-                if (!Module1.bfe(Module1.bhf(nodes, (uint)(col + 19 * row))) && Module1.bff(Module1.bhf(nodes, (uint)(col + 19 * row))))
+                if (!nodes[col + 19 * row].isBlocked() && nodes[col + 19 * row].hasDot())
                 {
                     bonus = bonus + 1;
                 }
@@ -475,6 +576,37 @@ public partial class Game : IDisposable
             }
             row++;
         }
+    }
+
+    /// <summary>
+    /// Marks every open cell reachable from (x, y) as explored, across the edges as well.
+    /// </summary>
+    public void fill(int x, int y)
+    {
+        Module1.validatePos(ref x, ref y);
+        if (Module1.checkNode(x, y, nodes) && !nodes[x + 19 * y].explore())
+        {
+            fill(x + 1, y);
+            fill(x - 1, y);
+            fill(x, y + 1);
+            fill(x, y - 1);
+        }
+    }
+
+    /// <summary>
+    /// The piece and every chaser go back to their start, and the chasers' leaving begins anew.
+    /// </summary>
+    public void initPlayers()
+    {
+        pac.reset();
+        int i = 0;
+        while (i < monsters.Count)
+        {
+            monsters[i].reset();
+            i++;
+        }
+        Module1.monstertimer = Module1.time();
+        buildWeight();
     }
 
     /// <summary>
@@ -502,6 +634,181 @@ public partial class Game : IDisposable
         mode = 2;
     }
 
+    /// <summary>
+    /// Runs until mode is 0, one pass each 25 ms. It begins with a demo.
+    /// </summary>
+    public void updatethread()
+    {
+        Stopwatch stopwatch = new Stopwatch();
+        updateThreadRunning = true;
+        newGame(true);
+        while (mode != 0)
+        {
+            stopwatch.Start();
+            if (startreq)
+            {
+                startreq = false;
+                soundstart = true;
+                newGame(false);
+            }
+            else if (mode == 2)
+            {
+                update();
+            }
+            updateTime = stopwatch.ElapsedMilliseconds;
+            Thread.Sleep(1);
+            while (stopwatch.ElapsedMilliseconds < 25)
+            {
+                Thread.Sleep(1);
+            }
+            stopwatch.Reset();
+        }
+        updateThreadRunning = false;
+    }
+
+    /// <summary>
+    /// A demo or a game starts at level 1 with a fresh score and lives and a new maze.
+    /// </summary>
+    private void newGame(bool demo0)
+    {
+        demo = demo0;
+        score = 0;
+        lives = 3;
+        level = 1;
+        initGrid();
+        doGetReady();
+    }
+
+    /// <summary>
+    /// One pass of play: moves the piece and the chasers, then applies the rules. In the demo the
+    /// piece takes the open neighbour with the highest weight on each whole tile.
+    /// </summary>
+    public void update()
+    {
+        if (pac.diemode)
+        {
+            if (pac.isDead())
+            {
+                lives = lives - 1;
+                if (lives > 0)
+                {
+                    doGetReady();
+                }
+                else
+                {
+                    soundgameover = true;
+                    // A demo leaves the high score alone and goes straight on to the next demo.
+                    if (!demo)
+                    {
+                        if (score > hiscore)
+                        {
+                            hiscore = score;
+                            hilevel = level;
+                        }
+                        doGameOver();
+                    }
+                    newGame(true);
+                }
+            }
+            return;
+        }
+        // The whole tile the piece is on or about to reach; nextx is stale while it stands.
+        int tx = pac.nextx;
+        int ty = pac.nexty;
+        if (pac.dx == 0 && pac.dy == 0)
+        {
+            tx = (int)pac.getX();
+            ty = (int)pac.getY();
+        }
+        if (demo && Module1.getMinDist(pac.getX(), pac.getY(), tx, ty) < Module1.SPEED)
+        {
+            buildWeight2(tx, ty);
+            float best = -1000f;
+            int[] dirx = { 0, -1, 0, 1 };
+            int[] diry = { -1, 0, 1, 0 };
+            int d = 0;
+            while (d < 4)
+            {
+                if (Module1.checkNode(tx + dirx[d], ty + diry[d], nodes) && Module1.getWeight(tx + dirx[d], ty + diry[d], nodes) > best)
+                {
+                    best = Module1.getWeight(tx + dirx[d], ty + diry[d], nodes);
+                    pac.setNewDirection(dirx[d], diry[d]);
+                }
+                d++;
+            }
+        }
+        pac.move(nodes);
+        int px = (int)(pac.getX() + 0.5f);
+        int py = (int)(pac.getY() + 0.5f);
+        Module1.validatePos(ref px, ref py);
+        CNode node = nodes[px + 19 * py];
+        if (node.hasDot())
+        {
+            node.clearPill();
+            score = score + 10;
+            bonus = bonus - 1;
+            soundbonus = true;
+        }
+        else if (node.hasPower())
+        {
+            node.clearPill();
+            score = score + 50;
+            int j = 0;
+            while (j < monsters.Count)
+            {
+                monsters[j].setVulnerable(true);
+                j++;
+            }
+            soundvul = true;
+        }
+        if (bonus == 0)
+        {
+            level = level + 1;
+            initGrid();
+            doGetReady();
+            return;
+        }
+        int i = 0;
+        while (i < monsters.Count)
+        {
+            CMonster monster = monsters[i];
+            // Blue lasts until 3 s after the flicker that CMonster.draw starts at 7 s.
+            if (monster.isVulnerable() && Module1.getTimeDif(monster.timer) >= 10)
+            {
+                monster.setVulnerable(false);
+            }
+            if (monster.isInHouse())
+            {
+                // One chaser leaves at a time, each once it has waited its turn.
+                if (Module1.getTimeDif(Module1.monstertimer) >= 3 && Module1.getTimeDif(monster.timer) >= 3)
+                {
+                    monster.leaveHouse();
+                    Module1.monstertimer = Module1.time();
+                }
+            }
+            else
+            {
+                monster.setTarget(px, py);
+                monster.move(nodes);
+            }
+            if (!pac.diemode && Module1.getMinDist(pac.getX(), pac.getY(), monster.getX(), monster.getY()) * Module1.TILE < Module1.RADIUS * 2)
+            {
+                if (monster.isVulnerable())
+                {
+                    monster.setGhost(true);
+                    score = score + 200;
+                    soundkill = true;
+                }
+                else if (!monster.isGhost() && !monster.isInHouse())
+                {
+                    pac.setDieMode(true);
+                    sounddie = true;
+                }
+            }
+            i++;
+        }
+    }
+
     [return: MarshalAs(UnmanagedType.U1)]
     public bool getUpdateThreadRunning()
     {
@@ -520,16 +827,16 @@ public partial class Game : IDisposable
             int col = 0;
             while (col < 19)
             {
-                Module1.bfh(Module1.bhf(nodes, (uint)(col + 19 * row)), bitmapg, true);
+                nodes[col + 19 * row].draw(bitmapg, true);
                 col++;
             }
             row++;
         }
-        Module1.bhe(pac, bitmapg);
-        int i = (int)Module1.blp(monsters) - 1;
+        pac.draw(bitmapg);
+        int i = monsters.Count - 1;
         while (i >= 0)
         {
-            Module1.ayz(Module1.blq(monsters, (uint)i), bitmapg);
+            monsters[i].draw(bitmapg);
             i--;
         }
     }
@@ -559,11 +866,11 @@ public partial class Game : IDisposable
                     float posX;
                     float posY;
                     int i = 0;
-                    while (i < (int)Module1.blp(monsters))
+                    while (i < monsters.Count)
                     {
-                        posX = Module1.auu((CEnt*)Module1.blq(monsters, (uint)i));
-                        posY = Module1.auv((CEnt*)Module1.blq(monsters, (uint)i));
-                        if (Module1.auw((CEnt*)Module1.blq(monsters, (uint)i)))
+                        posX = monsters[i].getOldX();
+                        posY = monsters[i].getOldY();
+                        if (monsters[i].needsRedraw())
                         {
                             drawNode(posX, posY);
                             if (posX > (float)(int)posX)
@@ -577,9 +884,9 @@ public partial class Game : IDisposable
                         }
                         i++;
                     }
-                    posX = Module1.auu((CEnt*)pac);
-                    posY = Module1.auv((CEnt*)pac);
-                    if (Module1.auw((CEnt*)pac))
+                    posX = pac.getOldX();
+                    posY = pac.getOldY();
+                    if (pac.needsRedraw())
                     {
                         drawNode(posX, posY);
                         if (posX > (float)(int)posX)
@@ -593,15 +900,15 @@ public partial class Game : IDisposable
                     }
                 }
                 // pac is drawn before the chasers, so the chasers cover it.
-                Module1.bhe(pac, bitmapg);
+                pac.draw(bitmapg);
                 if (mode >= 2)
                 {
                     // Cell (9, 7) is repainted with flag false on every frame in mode 2 or above.
-                    Module1.bfh(Module1.bhf(nodes, 142u), bitmapg, false);
-                    int j = (int)Module1.blp(monsters) - 1;
+                    nodes[142].draw(bitmapg, false);
+                    int j = monsters.Count - 1;
                     while (j >= 0)
                     {
-                        Module1.ayz(Module1.blq(monsters, (uint)j), bitmapg);
+                        monsters[j].draw(bitmapg);
                         j--;
                     }
                     drawStatus();
@@ -668,6 +975,17 @@ public partial class Game : IDisposable
             stopwatch.Reset();
         }
         drawThreadRunning = false;
+    }
+
+    /// <summary>
+    /// Repaints the board cell under (x, y), wrapped like checkNode.
+    /// </summary>
+    public void drawNode(float x, float y)
+    {
+        int col = (int)x;
+        int row = (int)y;
+        Module1.validatePos(ref col, ref row);
+        nodes[col + 19 * row].draw(bitmapg, false);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]

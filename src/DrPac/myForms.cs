@@ -186,6 +186,60 @@ namespace DrPac
             return ghost;
         }
 
+        /// <summary>
+        /// Like CPac.move, but the chaser turns by itself on whole tiles: to the open neighbour
+        /// nearest the target, or a random way while vulnerable, and back only at a dead end. A
+        /// ghost that reaches the house exit goes back into the house.
+        /// </summary>
+        public void move(List<CNode> nodes)
+        {
+            if (Module1.getMinDist(x, y, nextx, nexty) < Module1.SPEED)
+            {
+                x = nextx;
+                y = nexty;
+                if (ghost && nextx == Module1.HOUSE_EXIT_X && nexty == Module1.HOUSE_EXIT_Y)
+                {
+                    reset();
+                    return;
+                }
+                int tx = targetx;
+                int ty = targety;
+                if (vulnerable)
+                {
+                    Module1.getRandD(out tx, out ty);
+                    tx = tx + nextx;
+                    ty = ty + nexty;
+                }
+                int[] dirx = { 0, -1, 0, 1 };
+                int[] diry = { -1, 0, 1, 0 };
+                int newdx = -dx;
+                int newdy = -dy;
+                float min = 100f;
+                for (int i = 0; i < 4; i++)
+                {
+                    bool back = dirx[i] == -dx && diry[i] == -dy;
+                    if (!back && Module1.checkNode(nextx + dirx[i], nexty + diry[i], nodes))
+                    {
+                        float dist = Module1.getMinDist(nextx + dirx[i], nexty + diry[i], tx, ty);
+                        if (dist < min)
+                        {
+                            min = dist;
+                            newdx = dirx[i];
+                            newdy = diry[i];
+                        }
+                    }
+                }
+                dx = newdx;
+                dy = newdy;
+                nextx = nextx + dx;
+                nexty = nexty + dy;
+                Module1.validatePos(ref nextx, ref nexty);
+            }
+            x = x + dx * Module1.SPEED;
+            y = y + dy * Module1.SPEED;
+            Module1.validatePos(ref x, ref y);
+        }
+
         public void draw(Graphics bitmapg)
         {
             using (SolidBrush brush = new SolidBrush(Color.Yellow))
@@ -495,6 +549,12 @@ namespace DrPac
             explored = false;
         }
 
+        public void init(int x0, int y0)
+        {
+            x = x0;
+            y = y0;
+        }
+
         /// <summary>
         /// setWall, setPath, setHouse, setPill and clearPill return true only when something
         /// changed, so callers can tell whether a redraw is needed. Making a tile a path always
@@ -601,6 +661,37 @@ namespace DrPac
             return ptype == Module1.PILL_POWER;
         }
 
+        /// <summary>
+        /// Paints the tile on the back buffer. The flag goes to fadeIn, so a full repaint shows the
+        /// tile at once and a repaint on every frame fades it in.
+        /// </summary>
+        public void draw(Graphics bitmapg, bool all)
+        {
+            fadeIn(all);
+            int shade = (int)(fade * 255f);
+            using (SolidBrush brush = new SolidBrush(Color.Black))
+            {
+                if (type == Module1.NODE_WALL)
+                {
+                    brush.Color = Color.FromArgb(0, 0, shade * 2 / 3);
+                }
+                else if (type == Module1.NODE_HOUSE)
+                {
+                    brush.Color = Color.FromArgb(shade / 3, shade / 3, shade / 3);
+                }
+                bitmapg.FillRectangle(brush, x * Module1.TILE, y * Module1.TILE, Module1.TILE, Module1.TILE);
+                brush.Color = Color.FromArgb(shade, shade, shade);
+                if (ptype == Module1.PILL_DOT)
+                {
+                    bitmapg.FillEllipse(brush, x * Module1.TILE + 13, y * Module1.TILE + 13, 6, 6);
+                }
+                else if (ptype == Module1.PILL_POWER)
+                {
+                    bitmapg.FillEllipse(brush, x * Module1.TILE + 8, y * Module1.TILE + 8, 16, 16);
+                }
+            }
+        }
+
         public void setWeight(float w0)
         {
             weight = w0;
@@ -662,6 +753,11 @@ namespace DrPac
             // Whole seconds since the Unix epoch; all chaser timers compare values from this
             // clock.
             return (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+        }
+
+        internal static long getTimeDif(long timer)
+        {
+            return time() - timer;
         }
 
         [STAThread]

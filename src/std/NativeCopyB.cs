@@ -4,7 +4,7 @@ using Microsoft.VisualC;
 namespace std
 {
     /// <summary>
-    /// Forwards both pointers unchanged to native code; each must stay valid throughout.
+    /// Copies *source into *target; both pointers must stay valid throughout.
     /// </summary>
     [DebugInfoInPDB]
     [MiscellaneousBits(64)]
@@ -13,7 +13,7 @@ namespace std
     {
         public static unsafe void AssignFromB(NativeCopyB* target, NativeCopyB* source)
         {
-            Module1.bmd(target, source);
+            *target = *source;
         }
     }
 }
