@@ -729,9 +729,10 @@ public partial class Game : IDisposable
             int d = 0;
             while (d < 4)
             {
-                if (Module1.checkNode(tx + dirx[d], ty + diry[d], nodes) && Module1.getWeight(tx + dirx[d], ty + diry[d], nodes) > best)
+                float weight = Module1.getWeight(tx + dirx[d], ty + diry[d], nodes);
+                if (Module1.checkNode(tx + dirx[d], ty + diry[d], nodes) && weight > best)
                 {
-                    best = Module1.getWeight(tx + dirx[d], ty + diry[d], nodes);
+                    best = weight;
                     pac.setNewDirection(dirx[d], diry[d]);
                 }
                 d++;
