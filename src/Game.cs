@@ -192,6 +192,11 @@ public partial class Game : IDisposable
         {
             nodes = null;
         }
+        if (bitmapg != null)
+        {
+            bitmapg.Dispose();
+            maing.Dispose();
+        }
     }
 
     public void setGraphRefs(Bitmap bitmap0, PictureBox mainPicture0)

@@ -170,6 +170,11 @@ namespace DrPac
                 {
                     // base.Dispose still runs if disposing the components throws.
                     disposeComponents();
+                    if (bitmap != null)
+                    {
+                        bitmap.Dispose();
+                        mainPicture.Image.Dispose();
+                    }
                 }
                 finally
                 {
