@@ -260,8 +260,8 @@ public partial class Game : IDisposable
         int normalCount = 0;
         int vulnerableCount = 0;
         int i = 0;
-        // A chaser is counted only when both ayw and ayy are false. ayx then decides which of the
-        // two counts it joins.
+        // A chaser is counted only when both isInHouse and isGhost are false. isVulnerable then
+        // decides which of the two counts it joins.
         while (i < monsters.Count)
         {
             if (!monsters[i].isInHouse() && !monsters[i].isGhost())
@@ -354,14 +354,15 @@ public partial class Game : IDisposable
             while (col < 19)
             {
                 float weight;
-                // Cells where bfe is true get a flat -10 and skip the neighbour and chaser terms.
+                // Cells where isBlocked is true get a flat -10 and skip the neighbour and chaser
+                // terms.
                 if (nodes[col + 19 * row].isBlocked())
                 {
                     weight = -10f;
                 }
                 else
                 {
-                    // Base score is 2 if bff plus 10 if bfg, so 0, 2, 10 or 12.
+                    // Base score is 2 if hasDot plus 10 if hasPower, so 0, 2, 10 or 12.
                     weight = (nodes[col + 19 * row].hasDot() ? 1 : 0) * 2 + (nodes[col + 19 * row].hasPower() ? 1 : 0) * 10;
                     // Each neighbour failing checkNode costs 0.5, so at most 2 for all four.
                     if (!Module1.checkNode(col, row + 1, nodes))
@@ -431,7 +432,7 @@ public partial class Game : IDisposable
             while (col < 19)
             {
                 // Every cell is reset and given its coordinates. Every cell with an odd column and
-                // an odd row gets bex.
+                // an odd row gets setPath.
                 nodes[col + 19 * row].reset();
                 nodes[col + 19 * row].init(col, row);
                 if (col % 2 == 1 && row % 2 == 1)
@@ -443,7 +444,7 @@ public partial class Game : IDisposable
             row++;
         }
         // Fixed block around the centre: 104 is (9, 5), 121..125 are (7..11, 6), 141..143 are
-        // (8..10, 7), 159..163 are (7..11, 8) and 180 is (9, 9). Cell 142 gets only bfa.
+        // (8..10, 7), 159..163 are (7..11, 8) and 180 is (9, 9). Cell 142 gets only clearPill.
         nodes[142].clearPill();
         nodes[104].setPath();
         nodes[104].clearPill();
@@ -496,7 +497,7 @@ public partial class Game : IDisposable
                 count++;
             }
         }
-        // Cells (11, 7) and (7, 7) get bew after the random pass.
+        // Cells (11, 7) and (7, 7) get setWall after the random pass.
         nodes[144].setWall();
         nodes[140].setWall();
         // Number of edge pairs: level 1 gives 4, and level 8 or above gives 1.
@@ -528,8 +529,8 @@ public partial class Game : IDisposable
                 count++;
             }
         }
-        // fill starts from the centre (9, 6). The pass after it runs bew on every cell where both
-        // bfe and bfl are false.
+        // fill starts from the centre (9, 6). The pass after it runs setWall on every cell where
+        // both isBlocked and isExplored are false.
         fill(9, 6);
         row = 0;
         while (row < 13)
@@ -550,8 +551,8 @@ public partial class Game : IDisposable
         while (count < 4)
         {
             // Column takes odd values 1..19 and row takes odd values 1..13, one past the last
-            // index of each, and checkPos is tested first. Four true bez calls are needed, each on
-            // a cell at least 6 from (9, 6) in column or row.
+            // index of each, and checkPos is tested first. Four true setPill calls are needed, each
+            // on a cell at least 6 from (9, 6) in column or row.
             col = (int)(random.NextDouble() * 19.0 / 2.0) * 2 + 1;
             row = (int)(random.NextDouble() * 13.0 / 2.0) * 2 + 1;
             if (Module1.checkPos(col, row) && !nodes[col + 19 * row].isBlocked())
@@ -565,7 +566,7 @@ public partial class Game : IDisposable
                 }
             }
         }
-        // Ends as the count of cells where bfe is false and bff is true.
+        // Ends as the count of cells where isBlocked is false and hasDot is true.
         bonus = 0;
         row = 0;
         while (row < 13)
