@@ -5,11 +5,9 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.IO;
 using System.Media;
-using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using DrPac;
-using std;
 
 public partial class Game : IDisposable
 {
@@ -26,11 +24,11 @@ public partial class Game : IDisposable
     /// <summary>
     /// A grid of 13 rows by 19 columns, indexed as col + 19 * row, so cell (9, 7) is index 142.
     /// </summary>
-    private unsafe List<CNode> nodes;
+    private List<CNode> nodes;
 
-    private unsafe List<CMonster> monsters;
+    private List<CMonster> monsters;
 
-    private unsafe CPac pac;
+    private CPac pac;
 
     private bool updateThreadRunning;
 
@@ -178,7 +176,7 @@ public partial class Game : IDisposable
         return player;
     }
 
-    private unsafe void destroy()
+    private void destroy()
     {
         // pac is dropped without a null test, unlike monsters and nodes below.
         pac = null;
@@ -210,7 +208,7 @@ public partial class Game : IDisposable
         maing = mainPicture.CreateGraphics();
     }
 
-    public unsafe void processInput(Keys key)
+    public void processInput(Keys key)
     {
         // During the demo only S affects play, and steering keys are ignored. D and Escape work in
         // both states.
@@ -255,7 +253,7 @@ public partial class Game : IDisposable
     /// Counts chasers the same way as buildWeight, then passes only (x, y) and its four neighbours
     /// to calcWeight. On an edge cell a neighbour lies outside 0..18 or 0..12.
     /// </summary>
-    public unsafe void buildWeight2(int x, int y)
+    public void buildWeight2(int x, int y)
     {
         int normalCount = 0;
         int vulnerableCount = 0;
@@ -327,7 +325,7 @@ public partial class Game : IDisposable
     /// Scores every cell from its own flags, open neighbours and the distance to each counted
     /// chaser.
     /// </summary>
-    public unsafe void buildWeight()
+    public void buildWeight()
     {
         int normalCount = 0;
         int vulnerableCount = 0;
@@ -421,7 +419,7 @@ public partial class Game : IDisposable
     /// Rebuilds the layout at random. How many cells are picked depends on level, so level must
     /// already be set.
     /// </summary>
-    public unsafe void initGrid()
+    public void initGrid()
     {
         Random random = new Random();
         int col = 0;
@@ -816,7 +814,6 @@ public partial class Game : IDisposable
         }
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool getUpdateThreadRunning()
     {
         return updateThreadRunning;
@@ -826,7 +823,7 @@ public partial class Game : IDisposable
     /// Full repaint: all 247 cells with flag true, then pac, then the chasers from last to first,
     /// so index 0 is drawn on top.
     /// </summary>
-    public unsafe void firstDisplay()
+    public void firstDisplay()
     {
         int row = 0;
         while (row < 13)
@@ -851,7 +848,7 @@ public partial class Game : IDisposable
     /// <summary>
     /// Runs until mode is 0. Each pass does either a full repaint on request or an incremental one.
     /// </summary>
-    public unsafe void drawthread()
+    public void drawthread()
     {
         Stopwatch stopwatch = new Stopwatch();
         drawThreadRunning = true;
@@ -995,7 +992,6 @@ public partial class Game : IDisposable
         nodes[col + 19 * row].draw(bitmapg, false);
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool getDrawThreadRunning()
     {
         return drawThreadRunning;
@@ -1089,7 +1085,7 @@ public partial class Game : IDisposable
         mode = 0;
     }
 
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    protected virtual void Dispose(bool disposing)
     {
         // destroy runs only on an explicit Dispose, never when disposing is false.
         if (disposing)
