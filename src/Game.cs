@@ -301,14 +301,14 @@ public partial class Game : IDisposable
                 CMonster monster = monsters[i];
                 if (!monster.isInHouse() && !monster.isGhost())
                 {
-                    float distance = (float)(Math.Sqrt((float)((double)Module1.getMinDist(x, y, monster.getX(), monster.getY()) / 5.0)) * 5.0);
+                    float distance = (float)(Math.Sqrt((float)(Module1.getMinDist(x, y, monster.getX(), monster.getY()) / 5.0)) * 5.0);
                     if (monster.isVulnerable())
                     {
-                        weight = (float)((double)weight - (double)distance / (double)(float)vulnerableCount);
+                        weight = (float)(weight - distance / (double)vulnerableCount);
                     }
                     else
                     {
-                        weight = (float)((double)weight + (double)distance / (double)(float)normalCount * 2.0);
+                        weight = (float)(weight + distance / (double)normalCount * 2.0);
                     }
                 }
                 i++;
@@ -365,19 +365,19 @@ public partial class Game : IDisposable
                     // Each neighbour failing checkNode costs 0.5, so at most 2 for all four.
                     if (!Module1.checkNode(col, row + 1, nodes))
                     {
-                        weight = (float)((double)weight - 0.5);
+                        weight = weight - 0.5f;
                     }
                     if (!Module1.checkNode(col, row - 1, nodes))
                     {
-                        weight = (float)((double)weight - 0.5);
+                        weight = weight - 0.5f;
                     }
                     if (!Module1.checkNode(col + 1, row, nodes))
                     {
-                        weight = (float)((double)weight - 0.5);
+                        weight = weight - 0.5f;
                     }
                     if (!Module1.checkNode(col - 1, row, nodes))
                     {
-                        weight = (float)((double)weight - 0.5);
+                        weight = weight - 0.5f;
                     }
                     i = 0;
                     while (i < monsters.Count)
@@ -386,17 +386,17 @@ public partial class Game : IDisposable
                         {
                             // Distance is compressed as sqrt(d / 5) * 5: d = 20 gives 10 and d =
                             // 80 gives 20, so far chasers add less than linearly.
-                            float distance = (float)(Math.Sqrt((float)((double)Module1.getMinDist(col, row, monsters[i].getX(), monsters[i].getY()) / 5.0)) * 5.0);
+                            float distance = (float)(Math.Sqrt((float)(Module1.getMinDist(col, row, monsters[i].getX(), monsters[i].getY()) / 5.0)) * 5.0);
                             // Neither divisor can be zero here, because this chaser passed the
                             // same tests that counted it. Normal chasers raise the score and
                             // vulnerable ones lower it: distance 10 with 2 normal chasers adds 10.
                             if (!monsters[i].isVulnerable())
                             {
-                                weight = (float)((double)weight + (double)distance / (double)(float)normalCount * 2.0);
+                                weight = (float)(weight + distance / (double)normalCount * 2.0);
                             }
                             else
                             {
-                                weight = (float)((double)weight - (double)distance / (double)(float)vulnerableCount);
+                                weight = (float)(weight - distance / (double)vulnerableCount);
                             }
                         }
                         i = i + 1;
@@ -406,7 +406,7 @@ public partial class Game : IDisposable
                 // gives -12.
                 if (col == 9 && row == 6)
                 {
-                    weight = (float)((double)weight - 2.0);
+                    weight = weight - 2f;
                 }
                 nodes[col + 19 * row].setWeight(weight);
                 col = col + 1;
@@ -877,13 +877,13 @@ public partial class Game : IDisposable
                         if (monsters[i].needsRedraw())
                         {
                             drawNode(posX, posY);
-                            if (posX > (float)(int)posX)
+                            if (posX > (int)posX)
                             {
-                                drawNode((float)((double)posX + 1.0), posY);
+                                drawNode(posX + 1f, posY);
                             }
-                            if (posY > (float)(int)posY)
+                            if (posY > (int)posY)
                             {
-                                drawNode(posX, (float)((double)posY + 1.0));
+                                drawNode(posX, posY + 1f);
                             }
                         }
                         i++;
@@ -893,13 +893,13 @@ public partial class Game : IDisposable
                     if (pac.needsRedraw())
                     {
                         drawNode(posX, posY);
-                        if (posX > (float)(int)posX)
+                        if (posX > (int)posX)
                         {
-                            drawNode((float)((double)posX + 1.0), posY);
+                            drawNode(posX + 1f, posY);
                         }
-                        if (posY > (float)(int)posY)
+                        if (posY > (int)posY)
                         {
-                            drawNode(posX, (float)((double)posY + 1.0));
+                            drawNode(posX, posY + 1f);
                         }
                     }
                 }
@@ -1050,8 +1050,8 @@ public partial class Game : IDisposable
                         }
                     }
                     Point location = new Point(590, 2);
-                    uint startAngle = 135u;
-                    uint sweepAngle = 90u;
+                    int startAngle = 135;
+                    int sweepAngle = 90;
                     // Cleared first so that losing a life erases the extra icon.
                     bitmapg.FillRectangle(backBrush, livesrect);
                     int i = 0;
@@ -1063,7 +1063,7 @@ public partial class Game : IDisposable
                         textBrush.Color = Color.Yellow;
                         bitmapg.FillEllipse(textBrush, location.X, location.Y, 15, 15);
                         textBrush.Color = Color.Black;
-                        bitmapg.FillPie(textBrush, location.X, location.Y, 15, 15, (int)startAngle, (int)sweepAngle);
+                        bitmapg.FillPie(textBrush, location.X, location.Y, 15, 15, startAngle, sweepAngle);
                         location.X -= 16;
                         i++;
                     }

@@ -263,7 +263,7 @@ namespace DrPac
                 Point center = new Point((int)((x + 0.5) * Module1.TILE + 1d), (int)((y + 0.5) * Module1.TILE));
                 Point leftEye = new Point(center.X - 10, center.Y - 5);
                 Point rightEye = new Point(center.X, center.Y - 5);
-                Rectangle body = new Rectangle((int)(center.X - 16d), center.Y, 30, 15);
+                Rectangle body = new Rectangle(center.X - 16, center.Y, 30, 15);
 
                 // An eaten chaser (ghost) draws only its eyes, with no body.
                 if (!ghost)
@@ -278,7 +278,7 @@ namespace DrPac
                             brush.Color = Color.Blue;
                         }
                     }
-                    bitmapg.FillEllipse(brush, (int)(center.X - 16d), (int)(center.Y - 16d), 30, 30);
+                    bitmapg.FillEllipse(brush, center.X - 16, center.Y - 16, 30, 30);
                     bitmapg.FillRectangle(brush, body);
                 }
 
