@@ -1012,32 +1012,27 @@ public partial class Game : IDisposable
                 using (SolidBrush backBrush = new SolidBrush(Color.Black))
                 {
                     bitmapg.FillRectangle(backBrush, levelrect);
-                    RectangleF layoutRectangle = levelrect;
                     // {0,2} pads to two places: level 5 shows "LEVEL 5" with a space.
-                    bitmapg.DrawString(string.Format("LEVEL{0,2}", level), deffont, textBrush, layoutRectangle);
+                    bitmapg.DrawString(string.Format("LEVEL{0,2}", level), deffont, textBrush, levelrect);
                     textBrush.Color = Color.White;
                     bitmapg.FillRectangle(backBrush, scorerect);
-                    layoutRectangle = scorerect;
                     // A score of 42 shows as "SCORE   42". Wider values are not cut.
-                    bitmapg.DrawString(string.Format("SCORE{0,5}", score), deffont, textBrush, layoutRectangle);
+                    bitmapg.DrawString(string.Format("SCORE{0,5}", score), deffont, textBrush, scorerect);
                     bitmapg.FillRectangle(backBrush, hiscorerect);
-                    layoutRectangle = hiscorerect;
-                    bitmapg.DrawString(string.Format("HISCORE{0,5}({1})", hiscore, hilevel), deffont, textBrush, layoutRectangle);
+                    bitmapg.DrawString(string.Format("HISCORE{0,5}({1})", hiscore, hilevel), deffont, textBrush, hiscorerect);
                     // Centre text priority is demo, then mode 1, then mode 4. Other modes leave
                     // cenrect as it was.
                     if (demo)
                     {
                         bitmapg.FillRectangle(backBrush, cenrect);
-                        layoutRectangle = cenrect;
-                        bitmapg.DrawString("Press S to start", deffont, textBrush, layoutRectangle, stringFormat);
+                        bitmapg.DrawString("Press S to start", deffont, textBrush, cenrect, stringFormat);
                     }
                     else if (mode == 1)
                     {
                         bitmapg.FillRectangle(backBrush, cenrect);
                         using (SolidBrush readyBrush = new SolidBrush(Color.Yellow))
                         {
-                            layoutRectangle = cenrect;
-                            bitmapg.DrawString("GET READY!", deffont, readyBrush, layoutRectangle, stringFormat);
+                            bitmapg.DrawString("GET READY!", deffont, readyBrush, cenrect, stringFormat);
                         }
                     }
                     else if (mode == 4)
@@ -1045,8 +1040,7 @@ public partial class Game : IDisposable
                         bitmapg.FillRectangle(backBrush, cenrect);
                         using (SolidBrush gameOverBrush = new SolidBrush(Color.Red))
                         {
-                            layoutRectangle = cenrect;
-                            bitmapg.DrawString("GAME OVER", deffont, gameOverBrush, layoutRectangle, stringFormat);
+                            bitmapg.DrawString("GAME OVER", deffont, gameOverBrush, cenrect, stringFormat);
                         }
                     }
                     Point location = new Point(590, 2);
@@ -1070,10 +1064,9 @@ public partial class Game : IDisposable
                     if (debugmode)
                     {
                         bitmapg.FillRectangle(backBrush, debugrect);
-                        layoutRectangle = debugrect;
                         // textBrush is black after the lives loop, so a fixed white brush is used
                         // here.
-                        bitmapg.DrawString($"{updateTime} {redrawTime}", deffont, Brushes.White, layoutRectangle);
+                        bitmapg.DrawString($"{updateTime} {redrawTime}", deffont, Brushes.White, debugrect);
                     }
                 }
             }

@@ -95,17 +95,14 @@ namespace DrPac
         /// </summary>
         private void init()
         {
-            Bitmap image = new Bitmap(608, 416);
-            mainPicture.Image = image;
+            mainPicture.Image = new Bitmap(608, 416);
             bitmap = new Bitmap(608, 416);
             game.setGraphRefs(bitmap, mainPicture);
             // Threads start only after setGraphRefs, since drawthread paints through those
             // references.
-            ThreadStart start = new ThreadStart(game.updatethread);
-            updateThread = new Thread(start);
+            updateThread = new Thread(game.updatethread);
             updateThread.Start();
-            ThreadStart start2 = new ThreadStart(game.drawthread);
-            drawThread = new Thread(start2);
+            drawThread = new Thread(game.drawthread);
             drawThread.Start();
         }
 
