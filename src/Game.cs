@@ -557,7 +557,7 @@ public partial class Game : IDisposable
             {
                 if (Math.Abs(col - 9) > 5 || Math.Abs(row - 6) > 5)
                 {
-                    if (nodes[col + 19 * row].setPill(2))
+                    if (nodes[col + 19 * row].setPill(Module1.PILL_POWER))
                     {
                         count++;
                     }
